@@ -8,7 +8,6 @@ using System.Security;
 using System.Text;
 using System.Xml;
 using LiveNet.Authentication;
-using LiveNet.Properties;
 
 namespace LiveNet.Photos
 {
