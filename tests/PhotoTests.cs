@@ -73,6 +73,8 @@ namespace LiveNet.Tests
             Assert.Equal(string.Empty, plain.Caption);
             Assert.Equal(new Uri(Root + "/Added/plain.jpg"), plain.PhotoUrl);
             Assert.Equal(new Uri(Root + "/Added/"), plain.AlbumUrl);
+            // Adding it again replaces it, and it is read back as well.
+            Assert.Equal("plain.jpg", AddPhoto("Added", "plain.jpg").Name);
 
             Photo captioned = m_Photos.AddPhoto(Jpeg(2, 2), new Uri(Root + "/Added/"), "captioned.gif", "Sea & <sky>");
             Assert.Equal("captioned.gif", captioned.Name);
