@@ -52,11 +52,12 @@ namespace LiveNet.Stubs
         protected abstract void Handle(HttpListenerRequest request, HttpListenerResponse response);
 
         /// <summary>
-        /// The unescaped segments of the request's path.
+        /// The unescaped segments of the request's path, read from the raw url, since Mono's
+        /// Request.Url is built from unescaped text and cuts a name at an escaped '#' or '?'.
         /// </summary>
         protected static string[] Segments(HttpListenerRequest request)
         {
-            string[] segments = request.Url.AbsolutePath.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] segments = request.RawUrl.Split('?')[0].Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < segments.Length; i++)
             {
                 segments[i] = Uri.UnescapeDataString(segments[i]);

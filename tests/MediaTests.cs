@@ -71,6 +71,13 @@ namespace LiveNet.Tests
 
             MediaFileSet fromStream = m_Media.AddFileSet(Zip("new.txt", "new"), "Added");
             Assert.Equal(new[] { "new.txt" }, fromStream.GetFiles().Select(f => f.FileName));
+
+            // A zip that another reader holds open is only read.
+            string held = ZipFile("held.txt", "held");
+            using (File.Open(held, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal("Added", m_Media.AddFileSet(held, "Added").Name);
+            }
         }
 
         [Fact]

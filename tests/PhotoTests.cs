@@ -1,11 +1,15 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Authentication;
+using System.Threading;
 
+using LiveNet.Authentication;
 using LiveNet.Photos;
+using LiveNet.Stubs;
 using Xunit;
 
 namespace LiveNet.Tests
@@ -115,6 +119,24 @@ namespace LiveNet.Tests
         }
 
         [Fact]
+        public void DatesAreReadWhateverTheCurrentCulture()
+        {
+            m_Photos.CreateAlbum("Dated");
+            AddPhoto("Dated", "d.jpg");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                Assert.Equal("Dated", m_Photos.GetAlbum("Dated").Name);
+                Assert.Equal("d.jpg", m_Photos.ListPhotos("Dated").Single().Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void DeletePhotoByPhotoAndByUrl()
         {
             m_Photos.CreateAlbum("Deleted");
@@ -144,6 +166,26 @@ namespace LiveNet.Tests
                 Assert.Throws<DirectoryNotFoundException>(() => m_Photos.AddPhoto(Jpeg(1, 1), new Uri(Root + "/Nowhere"), "a.jpg")).Message);
             Assert.Equal(Message("DeleteResponseExceptionResource", "NotFound"),
                 Assert.Throws<LiveNetRequestException>(() => m_Photos.DeleteAlbum("Nowhere")).Message);
+        }
+
+        [Fact]
+        public void UnreachableServiceGivesTheDefaultErrors()
+        {
+            Uri closed;
+            using (PhotoService service = new PhotoService("unreachable", Services.Token))
+            {
+                closed = service.Address;
+            }
+            Redirect.Register(PhotoService.PublicPrefix + "unreachable/", closed);
+            LivePhotos photos = new LivePhotos("unreachable", Services.Token, AuthenticationToken.DomainAuthenticationToken);
+            Assert.Equal(Message("PropFindResponseExceptionResource", "Default"),
+                Assert.Throws<LiveNetRequestException>(() => photos.ListAlbums()).Message);
+            Assert.Equal(Message("GetResponseExceptionResource", "Default"),
+                Assert.Throws<LiveNetRequestException>(() => photos.GetImage("a/b.jpg")).Message);
+            Assert.Equal(Message("MkcolResponseExceptionResource", "Default"),
+                Assert.Throws<LiveNetRequestException>(() => photos.CreateAlbum("a")).Message);
+            Assert.Equal(Message("DeleteResponseExceptionResource", "Default"),
+                Assert.Throws<LiveNetRequestException>(() => photos.DeleteAlbum("a")).Message);
         }
 
         [Fact]

@@ -14,10 +14,10 @@ namespace LiveNet.Configuration
         public override void Validate(object value)
         {
             AuthorizationConfigElement<T> elem = (AuthorizationConfigElement<T>) value;
-            // The pattern is unanchored and has a bare "~" alternative, so IsMatch succeeds when
-            // any tilde or url-like fragment appears anywhere in the value.
+            // The whole value must be an application-relative path starting with "~" or a url
+            // with one of the schemes below.
             System.Text.RegularExpressions.Regex validUrlChecker =
-                new System.Text.RegularExpressions.Regex(@"~|((https?|ftp|gopher|telnet|file|notes|ms-help):((//)|(\\\\))+[\w\d:#@%/;$()~_?\+-=\\\.&]*)");
+                new System.Text.RegularExpressions.Regex(@"^(~|((https?|ftp|gopher|telnet|file|notes|ms-help):((//)|(\\\\))+))[\w\d:#@%/;$()~_?\+-=\\\.&]*$");
 
             // Both urls are required, so neither reaches this check as null once the section is
             // loaded.

@@ -159,9 +159,12 @@ namespace LiveNet.Photos
             Bitmap result = null;
             MakeGetRequest(imageUrl, delegate(Stream stream)
                 {
-                    // The Bitmap is built inside the callback, before the response stream is
-                    // disposed. Moving this after the call would read from a closed stream.
-                    result = new Bitmap(stream);
+                    // A Bitmap reads its stream for as long as it lives, so it is built on a
+                    // copy of the bytes that stays open once the response stream is disposed.
+                    MemoryStream copy = new MemoryStream();
+                    CopyStream(stream, copy);
+                    copy.Position = 0;
+                    result = new Bitmap(copy);
                 });
             return result;
         }
@@ -318,17 +321,17 @@ namespace LiveNet.Photos
 
             XmlNode captionNode = xmlnode.SelectSingleNode("c:Caption", xmlnsm);
 
-            // The album URL is derived by removing the display name from the href. For example,
-            // ".../Holiday/a.jpg" with name "a.jpg" gives ".../Holiday/". Replace removes every
-            // occurrence, so a name that also appears earlier in the path alters that part too.
+            // The album URL is derived by removing the last occurrence of the display name from
+            // the href. For example, ".../Holiday/a.jpg" with name "a.jpg" gives ".../Holiday/".
             Uri hrefUri = new Uri(href.LastChild.Value);
-            Uri appendUri = new Uri(hrefUri.OriginalString.Replace(displayname.LastChild.Value,String.Empty));
+            int nameIndex = hrefUri.OriginalString.LastIndexOf(displayname.LastChild.Value, StringComparison.Ordinal);
+            Uri appendUri = new Uri(nameIndex < 0 ? hrefUri.OriginalString : hrefUri.OriginalString.Remove(nameIndex, displayname.LastChild.Value.Length));
 
 
             Photo photo = new Photo(this,
                                 displayname.LastChild.Value,
-                                Convert.ToDateTime(creationDate.LastChild.Value),
-                                Convert.ToDateTime(lastModified.LastChild.Value),
+                                Convert.ToDateTime(creationDate.LastChild.Value, CultureInfo.InvariantCulture),
+                                Convert.ToDateTime(lastModified.LastChild.Value, CultureInfo.InvariantCulture),
                                 (captionNode.LastChild == null ? string.Empty : captionNode.LastChild.Value),
                                 appendUri,
                                 hrefUri);
@@ -526,8 +529,8 @@ namespace LiveNet.Photos
             Album album = new Album(this,
                                 displayname.LastChild.Value,
                                 href.LastChild.Value,
-                                Convert.ToDateTime(creationDate.LastChild.Value),
-                                Convert.ToDateTime(lastModified.LastChild.Value),
+                                Convert.ToDateTime(creationDate.LastChild.Value, CultureInfo.InvariantCulture),
+                                Convert.ToDateTime(lastModified.LastChild.Value, CultureInfo.InvariantCulture),
                                 new Uri(href.LastChild.Value));
 
             return album;
@@ -609,9 +612,10 @@ namespace LiveNet.Photos
             }
             catch (WebException webex)
             {
-                // The cast assumes the exception carries an HTTP response. A timeout or connection
-                // failure has a null Response, which surfaces as NullReferenceException.
-                switch (((HttpWebResponse)webex.Response).StatusCode)
+                // A timeout or an unreachable host carries no response and gives the default
+                // error. The error response is closed, which releases its connection.
+                using (HttpWebResponse errorResponse = (HttpWebResponse)webex.Response)
+                switch (errorResponse == null ? (HttpStatusCode)0 : errorResponse.StatusCode)
                 {
                     case HttpStatusCode.BadRequest: //:400
                         throw new LiveNetRequestException(Photos.PropFindResponseExceptionResource.BadRequest);
@@ -648,7 +652,10 @@ namespace LiveNet.Photos
             }
             catch (WebException webex)
             {
-                switch (((HttpWebResponse)webex.Response).StatusCode)
+                // A timeout or an unreachable host carries no response and gives the default
+                // error. The error response is closed, which releases its connection.
+                using (HttpWebResponse errorResponse = (HttpWebResponse)webex.Response)
+                switch (errorResponse == null ? (HttpStatusCode)0 : errorResponse.StatusCode)
                 {
                     case HttpStatusCode.NoContent: //:204
                         throw new LiveNetRequestException(Photos.GetResponseExceptionResource.NoContent, webex);
@@ -688,7 +695,10 @@ namespace LiveNet.Photos
             }
             catch (WebException webex)
             {
-                switch (((HttpWebResponse)webex.Response).StatusCode)
+                // A timeout or an unreachable host carries no response and gives the default
+                // error. The error response is closed, which releases its connection.
+                using (HttpWebResponse errorResponse = (HttpWebResponse)webex.Response)
+                switch (errorResponse == null ? (HttpStatusCode)0 : errorResponse.StatusCode)
                 {
                     case HttpStatusCode.Unauthorized: //:401
                         throw new System.Security.Authentication.AuthenticationException(Photos.MkcolResponseExceptionResource.Unauthorized, webex);
@@ -733,7 +743,10 @@ namespace LiveNet.Photos
             }
             catch (WebException webex)
             {
-                switch (((HttpWebResponse)webex.Response).StatusCode)
+                // A timeout or an unreachable host carries no response and gives the default
+                // error. The error response is closed, which releases its connection.
+                using (HttpWebResponse errorResponse = (HttpWebResponse)webex.Response)
+                switch (errorResponse == null ? (HttpStatusCode)0 : errorResponse.StatusCode)
                 {
                     case HttpStatusCode.Unauthorized: //:401
                         throw new System.Security.Authentication.AuthenticationException(Photos.DeleteResponseExceptionResource.Unauthorized, webex);
@@ -798,7 +811,10 @@ namespace LiveNet.Photos
             }
             catch (WebException webex)
             {
-                switch (((HttpWebResponse)webex.Response).StatusCode)
+                // A timeout or an unreachable host carries no response and gives the default
+                // error. The error response is closed, which releases its connection.
+                using (HttpWebResponse errorResponse = (HttpWebResponse)webex.Response)
+                switch (errorResponse == null ? (HttpStatusCode)0 : errorResponse.StatusCode)
                 {
                     case HttpStatusCode.Unauthorized: //:401
                         throw new System.Security.Authentication.AuthenticationException(Photos.PutResponseExceptionResource.Unauthorized, webex);
@@ -857,7 +873,10 @@ namespace LiveNet.Photos
             }
             catch (WebException webex)
             {
-                switch (((HttpWebResponse)webex.Response).StatusCode)
+                // A timeout or an unreachable host carries no response and gives the default
+                // error. The error response is closed, which releases its connection.
+                using (HttpWebResponse errorResponse = (HttpWebResponse)webex.Response)
+                switch (errorResponse == null ? (HttpStatusCode)0 : errorResponse.StatusCode)
                 {
                     case HttpStatusCode.BadRequest: //:400
                         throw new LiveNetRequestException(Photos.PropPatchResponseExceptionResource.BadRequest, webex);

@@ -27,7 +27,11 @@ namespace LiveNet.Silverlight
             }
             catch (WebException e)
             {
-                throw new LiveNetRequestException(e.Message, e);
+                // The error response, if any, is closed, which releases its connection.
+                using (e.Response)
+                {
+                    throw new LiveNetRequestException(e.Message, e);
+                }
             }
         }
 
@@ -48,17 +52,19 @@ namespace LiveNet.Silverlight
             }
             catch (WebException e)
             {
-                if (add)
+                // The error response is closed, which releases its connection.
+                using (HttpWebResponse errorResponse = (HttpWebResponse)e.Response)
                 {
-                    // The 404 is detected by comparing the exception message text, so a localized
-                    // or reworded message makes this test fail and the error is rethrown.
-                    if (e.Message.Equals("The remote server returned an error: (404) Not Found."))
+                    if (add)
                     {
-                        return true;
+                        if (errorResponse != null && errorResponse.StatusCode == HttpStatusCode.NotFound)
+                        {
+                            return true;
+                        }
                     }
-                }
 
-                throw new LiveNetRequestException(e.Message, e);
+                    throw new LiveNetRequestException(e.Message, e);
+                }
             }
         }
 
@@ -84,7 +90,11 @@ namespace LiveNet.Silverlight
             }
             catch (WebException e)
             {
-                throw new LiveNetRequestException(e.Message, e);
+                // The error response, if any, is closed, which releases its connection.
+                using (e.Response)
+                {
+                    throw new LiveNetRequestException(e.Message, e);
+                }
             }
         }
 
@@ -290,9 +300,9 @@ namespace LiveNet.Silverlight
                 throw new LiveNetException("Not a zip file");
             }
 
-            // The file is opened only after the checks above; the stream is closed once the upload
-            // returns.
-            using (Stream inputStream = File.Open(zipFile, FileMode.Open))
+            // The file is opened for reading only after the checks above; the stream is closed once
+            // the upload returns.
+            using (Stream inputStream = File.Open(zipFile, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 return AddFileSet(inputStream, applicationName);
             }
@@ -416,7 +426,11 @@ namespace LiveNet.Silverlight
             }
             catch (WebException e)
             {
-                throw new LiveNetRequestException(e.Message, e);
+                // The error response, if any, is closed, which releases its connection.
+                using (e.Response)
+                {
+                    throw new LiveNetRequestException(e.Message, e);
+                }
             }
 
             return returnValue;

@@ -37,8 +37,8 @@ namespace LiveNet.Silverlight
             m_ByteSize = byteSize;
           
             // The URL is built from the owning file set's account and name, so fileSet must not be
-            // null. The pieces are joined without escaping.
-            m_FileUrl = new Uri(string.Format("https://silverlight.services.live.com/{0}/{1}/{2}", m_FileSet.AccountId, m_FileSet.Name, FileName));
+            // null. The set name and each folder level of the file name are escaped.
+            m_FileUrl = new Uri(string.Format("https://silverlight.services.live.com/{0}/{1}/{2}", m_FileSet.AccountId, Uri.EscapeDataString(m_FileSet.Name), string.Join("/", Array.ConvertAll(FileName.Split('/'), Uri.EscapeDataString))));
         }
 
         #region Properties
