@@ -295,7 +295,7 @@ namespace LiveNet.Photos
         #region ParsePhoto
 
         /// <summary>
-        /// Pareses the photo.
+        /// Parses the photo.
         /// </summary>
         /// <param name="xmlnode">The XML node.</param>
         /// <param name="xmlnsm">The XML namespace manager.</param>
@@ -328,15 +328,13 @@ namespace LiveNet.Photos
             Uri appendUri = new Uri(nameIndex < 0 ? hrefUri.OriginalString : hrefUri.OriginalString.Remove(nameIndex, displayname.LastChild.Value.Length));
 
 
-            Photo photo = new Photo(this,
+            return new Photo(this,
                                 displayname.LastChild.Value,
                                 Convert.ToDateTime(creationDate.LastChild.Value, CultureInfo.InvariantCulture),
                                 Convert.ToDateTime(lastModified.LastChild.Value, CultureInfo.InvariantCulture),
                                 (captionNode.LastChild == null ? string.Empty : captionNode.LastChild.Value),
                                 appendUri,
                                 hrefUri);
-
-            return photo;
         }
         #endregion
 
@@ -432,10 +430,9 @@ namespace LiveNet.Photos
 
             Album result = null;
 
-            Uri url;
             // Built from OriginalString with a plain slash. A RootPath ending in "/" would give a
             // double slash.
-            url = new Uri(this.RootPath.OriginalString + "/" + name);
+            Uri url = new Uri(this.RootPath.OriginalString + "/" + name);
 
             // The album is read back only after MKCOL returns 201. Any other non-error status
             // raises LiveNetException instead of returning null.
@@ -526,14 +523,12 @@ namespace LiveNet.Photos
             XmlNode creationDate = xmlnode.SelectSingleNode("D:creationdate", xmlnsm);
             XmlNode lastModified = xmlnode.SelectSingleNode("D:getlastmodified", xmlnsm);
 
-            Album album = new Album(this,
+            return new Album(this,
                                 displayname.LastChild.Value,
                                 href.LastChild.Value,
                                 Convert.ToDateTime(creationDate.LastChild.Value, CultureInfo.InvariantCulture),
                                 Convert.ToDateTime(lastModified.LastChild.Value, CultureInfo.InvariantCulture),
                                 new Uri(href.LastChild.Value));
-
-            return album;
         }
         #endregion
 
