@@ -186,7 +186,7 @@ namespace LiveNet.Silverlight
 
         }
 
-        private static MediaFile ParseFiles(XmlNode xmlnode, MediaFileSet fileset)
+        private static MediaFile ParseFile(XmlNode xmlnode, MediaFileSet fileset)
         {
             string name = xmlnode.Attributes["name"].Value;
             string mimeType = xmlnode.Attributes["mimeType"].Value;
@@ -291,7 +291,7 @@ namespace LiveNet.Silverlight
 
             if (!File.Exists(zipFile))
             {
-                throw new System.IO.FileNotFoundException("The zip file could not be found.", zipFile);
+                throw new FileNotFoundException("The zip file could not be found.", zipFile);
             }
 
             // The extension test is case sensitive, so a name ending in .ZIP is refused.
@@ -392,7 +392,7 @@ namespace LiveNet.Silverlight
                 {
                     LiveMedia.ParseGetFiles(stream, delegate(XmlNode xmlnode)
                     {
-                        result.Add(LiveMedia.ParseFiles(xmlnode, parent));
+                        result.Add(LiveMedia.ParseFile(xmlnode, parent));
                     });
                 });
 
