@@ -18,7 +18,7 @@ namespace LiveNet
         /// carries the same credentials.
         /// </summary>
         private readonly TAuthenticationDetails m_AuthenticationDetails;
-        private readonly System.Uri m_RootPath;
+        private readonly Uri m_RootPath;
 
         /// <summary>
         /// The context for this object.
@@ -77,7 +77,7 @@ namespace LiveNet
             // never get a signed authorization header.
             if (!IsValidRootPathUrl(url))
             {
-                throw new System.ArgumentException(string.Format(LiveNetResources.InvalidRootUrlException,  "requesting"), "url");
+                throw new ArgumentException(string.Format(LiveNetResources.InvalidRootUrlException,  "requesting"), "url");
             }
 
             if (String.IsNullOrEmpty(method))

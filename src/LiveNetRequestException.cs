@@ -10,7 +10,6 @@ namespace LiveNet
     public class LiveNetRequestException : Exception
     {
         public LiveNetRequestException()
-            : base()
         {
         }
 
