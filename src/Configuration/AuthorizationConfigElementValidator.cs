@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Text.RegularExpressions;
 
 namespace LiveNet.Configuration
 {
@@ -16,8 +17,8 @@ namespace LiveNet.Configuration
             AuthorizationConfigElement<T> elem = (AuthorizationConfigElement<T>) value;
             // The whole value must be an application-relative path starting with "~" or a url
             // with one of the schemes below.
-            System.Text.RegularExpressions.Regex validUrlChecker =
-                new System.Text.RegularExpressions.Regex(@"^(~|((https?|ftp|gopher|telnet|file|notes|ms-help):((//)|(\\\\))+))[\w\d:#@%/;$()~_?\+-=\\\.&]*$");
+            Regex validUrlChecker =
+                new Regex(@"^(~|((https?|ftp|gopher|telnet|file|notes|ms-help):((//)|(\\\\))+))[\w\d:#@%/;$()~_?\+-=\\\.&]*$");
 
             // Both urls are required, so neither reaches this check as null once the section is
             // loaded.
@@ -35,7 +36,7 @@ namespace LiveNet.Configuration
         /// <summary>
         /// Only the exact closed generic type is accepted, not derived types.
         /// </summary>
-        public override bool CanValidate(System.Type type)
+        public override bool CanValidate(Type type)
         {
             return typeof(AuthorizationConfigElement<T>) == type;
         }
